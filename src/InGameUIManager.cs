@@ -182,13 +182,13 @@ public class InGameUIManager : MonoBehaviour
 			// Players ranked by score, highest first. Bars 0..scoreBarCount-2 show the top
 			// entries; the last bar is reserved for the local player or, if the local player
 			// already shows above, the next-ranked entry. The list must hold at least
-			// scoreBarCount + 1 players, or the index scoreBarCount is out of range.
+			// scoreBarCount players, or the index scoreBarCount - 1 is out of range.
 			List<PlayerController> sortedPlayerList = GameManager.instance.playerList.OrderByDescending (player => player.currentScore).ToList ();
 			
 			bool includedPlayer = false;
 			for (int i = 0; i < scoreBarCount - 1; i++) {
 				scoreBarTexts [i].text = string.Format (scoreBoardTextFormat, sortedPlayerList [i].name, sortedPlayerList [i].currentScore);
-				if (sortedPlayerList [i].playerType == PlayerController.PlayerTypes.Player) {
+				if (sortedPlayerList [i].playerType == PlayerController.PlayerType.Player) {
 					includedPlayer = true;
 					scoreBarTexts [i].color = Color.green;
 				} else {
@@ -197,9 +197,9 @@ public class InGameUIManager : MonoBehaviour
 			}
 			
 			if (includedPlayer) {
-				// The local player is already visible, so the last bar shows rank scoreBarCount
+				// The local player is already visible, so the last bar shows rank scoreBarCount - 1
 				// (zero-based), the one just below those already shown.
-				scoreBarTexts [scoreBarCount - 1].text = string.Format (scoreBoardTextFormat, sortedPlayerList [scoreBarCount].name, sortedPlayerList [scoreBarCount].currentScore);
+				scoreBarTexts [scoreBarCount - 1].text = string.Format (scoreBoardTextFormat, sortedPlayerList [scoreBarCount - 1].name, sortedPlayerList [scoreBarCount - 1].currentScore);
 				scoreBarTexts [scoreBarCount - 1].color = Color.white;
 			} else {
 				// The local player ranks below the visible bars, so the last bar always shows
@@ -218,7 +218,7 @@ public class InGameUIManager : MonoBehaviour
 			bool includedPlayer2 = false;
 			for (int i = 0; i < scoreBarCount - 1; i++) {
 				scoreBarTexts [i].text = string.Format (scoreBoardTextFormat, sortedPlayerList2 [i].name, sortedPlayerList2 [i].currentScore);
-				if (sortedPlayerList2 [i].playerType == PlayerController.PlayerTypes.Player) {
+				if (sortedPlayerList2 [i].playerType == PlayerController.PlayerType.Player) {
 					includedPlayer2 = true;
 					scoreBarTexts [i].color = Color.green;
 				} else {
@@ -233,10 +233,10 @@ public class InGameUIManager : MonoBehaviour
 			}
 			
 			if (includedPlayer2) {
-				scoreBarTexts [scoreBarCount - 1].text = string.Format (scoreBoardTextFormat, sortedPlayerList2 [scoreBarCount].name, sortedPlayerList2 [scoreBarCount].currentScore);
+				scoreBarTexts [scoreBarCount - 1].text = string.Format (scoreBoardTextFormat, sortedPlayerList2 [scoreBarCount - 1].name, sortedPlayerList2 [scoreBarCount - 1].currentScore);
 				scoreBarTexts [scoreBarCount - 1].color = Color.white;
 				
-				if (sortedPlayerList2 [scoreBarCount].currentTeamModeColor == PlayerController.TeamModeColor.Blue) {
+				if (sortedPlayerList2 [scoreBarCount - 1].currentTeamModeColor == PlayerController.TeamModeColor.Blue) {
 					scoreBarBackgrounds [scoreBarCount - 1].color = scoreBoardBlueColor;
 				} else {
 					scoreBarBackgrounds [scoreBarCount - 1].color = scoreBoardRedColor;
