@@ -166,8 +166,9 @@ public class MenuTests
         Assert.Contains("Earn 100", paid);
         Assert.DoesNotContain("+100", paid);
 
-        Assert.Contains("Ad: rewarded video played", scene.Do("VideoAds ClickPriceButton"));
-        Assert.Contains("\n    CoinText: \"175\"", scene.Show());
+        for (var video = 0; video < 2; video++)
+            Assert.Contains("Ad: rewarded video played", scene.Do("VideoAds ClickPriceButton"));
+        Assert.Contains("\n    CoinText: \"225\"", scene.Show());
 
         var next = scene.Do("Menu ClickFreeCoinPanelArrow 1", "show");
         Assert.Contains("NameText: \"RoadRacer\"", next);

@@ -140,13 +140,13 @@ public class RoundTests
     public void BumpTakesATenthOfTheOthersScoreAndDropsSixtyPercentOfTheLoss()
     {
         var scene = new Scene().Play().Clear();
-        var big = scene.Spawn(1, 200, 10, 10);
+        var big = scene.Spawn(1, 250, 10, 10);
         var small = scene.Spawn(2, 50, -10, -10);
 
         Scene.Game.CollisionBetweenPlayers(big, small);
-        Assert.Equal(195, big.currentScore);
-        Assert.Equal(30, small.currentScore);
-        Assert.Equal(5, small.myXpFoods.Count(food => food.gameObject.activeSelf && food.xpValue == 2));
+        Assert.Equal(245, big.currentScore);
+        Assert.Equal(25, small.currentScore);
+        Assert.Equal(5, small.myXpFoods.Count(food => food.gameObject.activeSelf && food.xpValue == 3));
     }
 
     [Fact]
@@ -278,7 +278,9 @@ public class RoundTests
             player.currentTagModeColor = TagColor.Blue;
 
         Assert.Contains("Blue Has Won The Game !", scene.Do("wait 1", "show"));
-        Assert.Contains("PlayerStatisticPanel", scene.Do("wait 4", "show"));
+        var end = scene.Do("wait 4", "show");
+        Assert.Contains("PlayerStatisticPanel", end);
+        Assert.DoesNotContain("Has Won", end);
         Assert.Equal(GameManager.GameMode.Last, Scene.Game.lastGameMode);
     }
 

@@ -17,10 +17,6 @@ namespace UnityEngine
 
         public static Vector2 zero => new Vector2(0, 0);
 
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
@@ -50,8 +46,6 @@ namespace UnityEngine
         public static Vector3 one => new Vector3(1, 1, 1);
 
         public static Vector3 forward => new Vector3(0, 0, 1);
-
-        public static Vector3 up => new Vector3(0, 1, 0);
 
         #endregion
 
@@ -264,8 +258,6 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1);
 
         public static Color green => new Color(0, 1, 0);
-
-        public override string ToString() => $"RGBA({r:0.##}, {g:0.##}, {b:0.##}, {a:0.##})";
     }
 
     public struct Rect

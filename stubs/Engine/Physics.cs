@@ -30,11 +30,12 @@ namespace UnityEngine
 
         public float drag;
 
-        public float mass = 1;
-
+        /// <summary>
+        /// Pushes a body of mass 1.
+        /// </summary>
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            velocity += mode == ForceMode.Impulse ? force / mass : force / mass * Time.deltaTime;
+            velocity += mode == ForceMode.Impulse ? force : force * Time.deltaTime;
         }
 
         /// <summary>
@@ -51,8 +52,6 @@ namespace UnityEngine
         public bool enabled = true;
 
         public bool isTrigger;
-
-        public Vector3 center;
     }
 
     public class SphereCollider : Collider
@@ -79,7 +78,7 @@ namespace UnityEngine
         internal Vector3 ClosestPoint(Vector3 point)
         {
             var half = Vector3.Scale(size, transform.lossyScale) / 2;
-            var middle = transform.position + center;
+            var middle = transform.position;
             return new Vector3(
                 Mathf.Clamp(point.x, middle.x - Math.Abs(half.x), middle.x + Math.Abs(half.x)),
                 Mathf.Clamp(point.y, middle.y - Math.Abs(half.y), middle.y + Math.Abs(half.y)),
@@ -90,15 +89,11 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 point;
-
-        public Vector3 normal;
     }
 
     public class Collision
     {
         public GameObject gameObject;
-
-        public Collider collider;
 
         public ContactPoint[] contacts;
     }
@@ -123,7 +118,7 @@ namespace UnityEngine
         private static float Distance(Collider collider, Vector3 point)
         {
             if (collider is SphereCollider sphere)
-                return Vector3.Distance(point, sphere.transform.position + sphere.center) - sphere.worldRadius;
+                return Vector3.Distance(point, sphere.transform.position) - sphere.worldRadius;
             return Vector3.Distance(point, ((BoxCollider) collider).ClosestPoint(point));
         }
 
@@ -170,11 +165,11 @@ namespace UnityEngine
                     }
                     else
                     {
-                        var contact = new[] { new ContactPoint { point = point, normal = normal } };
+                        var contact = new[] { new ContactPoint { point = point } };
                         SendToAll(sphere.gameObject, "OnCollisionEnter",
-                            new Collision { gameObject = other.gameObject, collider = other, contacts = contact });
+                            new Collision { gameObject = other.gameObject, contacts = contact });
                         SendToAll(other.gameObject, "OnCollisionEnter",
-                            new Collision { gameObject = sphere.gameObject, collider = sphere, contacts = contact });
+                            new Collision { gameObject = sphere.gameObject, contacts = contact });
                     }
                 }
             }
@@ -204,12 +199,12 @@ namespace UnityEngine
         private static bool Touch(SphereCollider sphere, Collider other, out Vector3 normal, out float depth,
             out Vector3 point)
         {
-            var middle = sphere.transform.position + sphere.center;
+            var middle = sphere.transform.position;
             var radius = sphere.worldRadius;
 
             if (other is SphereCollider otherSphere)
             {
-                var otherMiddle = otherSphere.transform.position + otherSphere.center;
+                var otherMiddle = otherSphere.transform.position;
                 var offset = middle - otherMiddle;
                 normal = offset.sqrMagnitude > 0 ? offset.normalized : Vector3.forward;
                 depth = radius + otherSphere.worldRadius - offset.magnitude;

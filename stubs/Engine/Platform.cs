@@ -17,14 +17,10 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => Engine.frameLength;
-
-        public static float time => (float) Engine.time;
     }
 
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
-
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
 
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
