@@ -20,13 +20,13 @@ public static class SceneBuilder
     #region Build
 
     /// <summary>
-    /// Builds the scene and returns its canvas. The engine's first frame starts it.
+    /// Builds the scene; the engine's first frame starts it.
     /// </summary>
-    public static GameObject Build(string myGamesUrl)
+    public static void Build(string myGamesUrl)
     {
         var canvas = Node("Canvas", null);
-        var menu = BuildMenu(canvas.transform);
-        var inGame = BuildInGameUI(canvas.transform);
+        BuildMenu(canvas.transform);
+        BuildInGameUI(canvas.transform);
 
         var players = new List<PlayerController>();
         var human = Spinner("Player", false);
@@ -74,11 +74,9 @@ public static class SceneBuilder
         var followCamera = new GameObject("Follow Camera", typeof(Camera)).AddComponent<FollowCamera>();
         followCamera.target = human.transform;
         followCamera.followSpeed = 5;
-
-        return canvas;
     }
 
-    private static MenuUIManager BuildMenu(Transform canvas)
+    private static void BuildMenu(Transform canvas)
     {
         var menu = Node("Menu", canvas).AddComponent<MenuUIManager>();
         var root = menu.transform;
@@ -169,11 +167,9 @@ public static class SceneBuilder
             "freeCoinPanel", freeCoinPanel,
             "dailyBonusPanel", dailyBonusPanel,
             "rateUsPanel", rateUsPanel);
-
-        return menu;
     }
 
-    private static InGameUIManager BuildInGameUI(Transform canvas)
+    private static void BuildInGameUI(Transform canvas)
     {
         var inGame = Node("InGame", canvas).AddComponent<InGameUIManager>();
         var root = inGame.transform;
@@ -223,8 +219,6 @@ public static class SceneBuilder
             "scoreBoardBlueColor", new Color(0.2f, 0.4f, 1),
             "scoreBoardGreenColor", new Color(0.2f, 0.9f, 0.3f),
             "scoreBoardPurpleColor", new Color(0.6f, 0.3f, 1));
-
-        return inGame;
     }
 
     #endregion
