@@ -275,10 +275,8 @@ namespace UnityEngine
             var clone = CloneObject(source, map);
             clone.name += "(Clone)";
 
-            foreach (var pair in map.ToArray())
-                if (pair.Key is Component from && !(from is Transform))
-                    CopyFields(from, pair.Value, from.GetType(), map);
-            foreach (var pair in map.ToArray())
+            foreach (var pair in map)
+            {
                 if (pair.Key is Transform from)
                 {
                     var to = (Transform) pair.Value;
@@ -291,6 +289,11 @@ namespace UnityEngine
                         ((RectTransform) to).anchoredPosition = rect.anchoredPosition;
                     }
                 }
+                else if (pair.Key is Component fromComponent)
+                {
+                    CopyFields(fromComponent, pair.Value, fromComponent.GetType(), map);
+                }
+            }
 
             clone.transform.SetParent(parent, false);
             if (position.HasValue)

@@ -131,18 +131,19 @@ namespace UnityEngine
             }
 
             var active = Engine.colliders.Where(IsLive).ToArray();
+            var activeBodies = active.Select(collider => collider.GetComponent<Rigidbody>()).ToArray();
             var touching = new HashSet<(Collider, Collider)>();
 
             for (var i = 0; i < active.Length; i++)
             {
-                var body = active[i].GetComponent<Rigidbody>();
+                var body = activeBodies[i];
                 if (body == null)
                     continue;
 
                 for (var j = 0; j < active.Length; j++)
                 {
                     var other = active[j];
-                    var otherBody = other.GetComponent<Rigidbody>();
+                    var otherBody = activeBodies[j];
                     if (other.gameObject == active[i].gameObject || (otherBody != null && j < i) || !IsLive(active[i]) ||
                         !IsLive(other) || !(active[i] is SphereCollider sphere) ||
                         !Touch(sphere, other, out var normal, out var depth, out var point))
