@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -9,7 +10,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// The typed commands of the start: taps on the methods that buttons are wired to, typing, the
+/// The typed commands of the start: taps on the buttons bound to the scripts' methods, typing, the
 /// finger on the joystick, waiting and the screen as text.
 /// </summary>
 public static class Commands
@@ -86,26 +87,39 @@ public static class Commands
     }
 
     /// <summary>
-    /// Calls the public method on a component of the object, as a button wired to it does.
+    /// Presses the button under the object that is bound to the method and argument. As the event
+    /// system does, it clicks only a button that is active and interactable.
     /// </summary>
     private static void Tap(GameObject target, string methodName, string argument)
     {
-        var count = argument == null ? 0 : 1;
-        foreach (var component in target.GetComponents<MonoBehaviour>())
-        {
-            var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == count);
-            if (method == null)
-                continue;
+        var buttons = Buttons(target.transform)
+            .Where(b => b.onClick != null && b.onClick.methodName == methodName &&
+                        string.Equals(b.onClick.argument, argument, StringComparison.OrdinalIgnoreCase))
+            .ToArray();
+        if (buttons.Length == 0)
+            throw new ArgumentException($"{target.name} has no button bound to {methodName} {argument}");
 
-            var arguments = method.GetParameters()
-                .Select(parameter => Convert.ChangeType(argument, parameter.ParameterType, CultureInfo.InvariantCulture))
-                .ToArray();
-            method.Invoke(component, arguments);
-            return;
-        }
+        var button = buttons.FirstOrDefault(b => b.gameObject.activeInHierarchy && b.interactable) ??
+                     throw new ArgumentException($"the {methodName} button {buttons[0].name} is " +
+                                                 (buttons[0].gameObject.activeInHierarchy ? "locked" : "hidden"));
 
-        throw new ArgumentException($"{target.name} has no method {methodName} with {count} argument(s)");
+        var call = button.onClick;
+        var method = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+            .First(m => m.Name == call.methodName && m.GetParameters().Length == (call.argument == null ? 0 : 1));
+        var arguments = method.GetParameters()
+            .Select(parameter => Convert.ChangeType(call.argument, parameter.ParameterType, CultureInfo.InvariantCulture))
+            .ToArray();
+        method.Invoke(call.target, arguments);
+    }
+
+    private static IEnumerable<Button> Buttons(Transform node)
+    {
+        var button = node.GetComponent<Button>();
+        if (button != null)
+            yield return button;
+        for (var i = 0; i < node.childCount; i++)
+            foreach (var child in Buttons(node.GetChild(i)))
+                yield return child;
     }
 
     /// <summary>

@@ -86,19 +86,19 @@ public static class SceneBuilder
         var connection = Label("ConnectionText", root, "Connecting...").gameObject;
         connection.SetActive(false);
 
-        var play = Tap("PlayButton", root, "Play").gameObject;
+        var play = Tap("PlayButton", root, "Play", menu, "ClickPlayButton").gameObject;
         var gameMode = Node("GameMode", root);
         var gameModeText = Label("GameModeText", gameMode.transform, "");
-        Tap("LeftArrow", gameMode.transform, "<");
-        Tap("RightArrow", gameMode.transform, ">");
+        Tap("LeftArrow", gameMode.transform, "<", menu, "ClickGameModeLeftArrowButton");
+        Tap("RightArrow", gameMode.transform, ">", menu, "ClickGameModeRightArrowButton");
         var nameInput = Node("NameInput", root).AddComponent<InputField>();
         nameInput.text = "Player";
-        var skinsButton = Tap("SkinsButton", root, null);
-        var fontsButton = Tap("FontsButton", root, "Fonts");
-        var languageButton = Tap("LanguageButton", root, null);
-        var freeCoinButton = Tap("FreeCoinButton", root, "Free Coins");
-        var leaderBoardButton = Tap("LeaderBoardButton", root, "Leaderboard");
-        var infoButton = Tap("InfoButton", root, "Info");
+        var skinsButton = Tap("SkinsButton", root, null, menu, "ClickSkinsPanel");
+        var fontsButton = Tap("FontsButton", root, "Fonts", menu, "ClickFontsPanel");
+        var languageButton = Tap("LanguageButton", root, null, menu, "ClickLanguageButton");
+        var freeCoinButton = Tap("FreeCoinButton", root, "Free Coins", menu, "ClickFreeCoinPanel");
+        var leaderBoardButton = Tap("LeaderBoardButton", root, "Leaderboard", menu, "ClickLeaderBoardButton");
+        var infoButton = Tap("InfoButton", root, "Info", menu, "ClickInfoButton");
         var centerObjects = new[]
         {
             play, gameMode, nameInput.gameObject, skinsButton.gameObject, fontsButton.gameObject,
@@ -116,6 +116,16 @@ public static class SceneBuilder
         var infoPanel = Panel("InfoPanel", root, "Eat food to grow, bump smaller spinners, keep away from bigger ones.");
         var tutorialPanel = Panel("TutorialPanel", root, "Drag the joystick to steer your spinner.");
         var connectionNotification = Panel("InternetConnectionNotification", root, "No internet connection!");
+        Tap("TutorialButton", infoPanel.transform, "How to play", menu, "ClickTutorialButton");
+        Tap("YesButton", rateUsPanel.transform, "Rate", menu, "ClickRateStarButton", "true");
+        Tap("NoButton", rateUsPanel.transform, "Later", menu, "ClickRateStarButton", "false");
+        var exitPanels = new[] { connectionNotification, skinsPanel, freeCoinPanel, infoPanel, earnCoinPanel, fontsPanel, tutorialPanel };
+        var exitButtons = exitPanels.Select((panel, i) => Tap("ExitButton", panel.transform, "X", menu, "ClickExitButton", i.ToString())).ToArray();
+        foreach (var (panel, arrows) in new[] { (skinsPanel, "ClickSkinsPanelArrow"), (fontsPanel, "ClickFontsPanelArrow"), (freeCoinPanel, "ClickFreeCoinPanelArrow") })
+        {
+            Tap("LeftArrow", panel.transform, "<", menu, arrows, "-1");
+            Tap("RightArrow", panel.transform, ">", menu, arrows, "1");
+        }
 
         var spinners = new[]
         {
@@ -158,8 +168,8 @@ public static class SceneBuilder
             "spinnerItemDatas", spinners,
             "fontItemDatas", fonts,
             "nameInputField", nameInput,
-            "skinsPanelExitButton", Tap("ExitButton", skinsPanel.transform, "X"),
-            "fontPanelExitButton", Tap("ExitButton", fontsPanel.transform, "X"),
+            "skinsPanelExitButton", exitButtons[(int) MenuUIManager.ExitType.SkinsPanel],
+            "fontPanelExitButton", exitButtons[(int) MenuUIManager.ExitType.FontsPanel],
             "skinsButtonImage", skinsButton.image,
             "fontsButtonText", fontsButton.GetComponentInChildren<Text>(),
             "freeCoinItemTemplate", FreeCoinItemTemplate(),
@@ -178,10 +188,13 @@ public static class SceneBuilder
         var bars = Enumerable.Range(1, 4).Select(i => Picture("ScoreBar" + i, scoreBoard)).ToArray();
         var barTexts = bars.Select(bar => Label("Text", bar.transform, "")).ToArray();
 
-        Tap("PauseButton", root, "||");
+        Tap("PauseButton", root, "||", inGame, "ClickPauseButton");
         var exitPanel = Panel("ExitPanel", root, "Leave the game?");
+        Tap("YesButton", exitPanel.transform, "Yes", inGame, "ClickExitPanelAnswer", "true");
+        Tap("NoButton", exitPanel.transform, "No", inGame, "ClickExitPanelAnswer", "false");
         var statistics = Panel("PlayerStatisticPanel", root, null).transform;
-        var videoAdsButton = Tap("VideoAdsButton", statistics, null).gameObject;
+        Tap("ExitButton", statistics, "Menu", inGame, "ClickPlayerStatisticPanelExitButton");
+        var videoAdsButton = Tap("VideoAdsButton", statistics, null, inGame, "ClickPlayerStatisticPanelVideoAdsButton").gameObject;
         videoAdsButton.SetActive(false);
 
         var notification = Picture("CustomNotification", root);
@@ -228,7 +241,8 @@ public static class SceneBuilder
     private static ItemInShop ShopItemTemplate(string name, ItemInShop.ItemType type)
     {
         var item = ItemTemplate<ItemInShop>(name);
-        var buyButton = Tap("BuyButton", item.transform, null);
+        var buyButton = Tap("BuyButton", item.transform, null, item, "ClickBuyButton");
+        Bind(item.GetComponent<Button>(), item, "ClickItemButton");
 
         item.itemType = type;
         item.spinnerItemData = new SpinnerItemData();
@@ -252,7 +266,7 @@ public static class SceneBuilder
         var item = ItemTemplate<DailyBonusItem>("DailyBonusItem");
         item.dayHeaderText = Label("DayText", item.transform, "");
         item.coinText = Label("CoinText", item.transform, "");
-        item.collectButton = Tap("CollectButton", item.transform, "Collect");
+        item.collectButton = Tap("CollectButton", item.transform, "Collect", item, "ClickCollectButton");
         return item;
     }
 
@@ -261,7 +275,8 @@ public static class SceneBuilder
         var item = ItemTemplate<FreeCoinItem>("FreeCoinItem");
         item.itemImage = Picture("Icon", item.transform);
         item.itemNameText = Label("NameText", item.transform, "");
-        item.priceButton = Tap("PriceButton", item.transform, null);
+        item.priceButton = Tap("PriceButton", item.transform, null, item, "ClickPriceButton");
+        Bind(item.GetComponent<Button>(), item, "ClickBackgroundButton");
         item.coinText = Label("CoinText", item.priceButton.transform, "");
         item.backgroundButton = item.GetComponent<Button>();
         return item;
@@ -397,13 +412,24 @@ public static class SceneBuilder
         return label;
     }
 
-    private static Button Tap(string name, Transform parent, string text)
+    /// <summary>
+    /// A button whose click calls the method of the target with the argument, as the scene's On
+    /// Click list binds it.
+    /// </summary>
+    private static Button Tap(string name, Transform parent, string text, Component target, string methodName,
+        string argument = null)
     {
         var image = Picture(name, parent);
         var button = image.gameObject.AddComponent<Button>();
         button.image = image;
         if (text != null)
             Label("Text", button.transform, text);
+        return Bind(button, target, methodName, argument);
+    }
+
+    private static Button Bind(Button button, Component target, string methodName, string argument = null)
+    {
+        button.onClick = new PersistentCall { target = target, methodName = methodName, argument = argument };
         return button;
     }
 

@@ -105,7 +105,9 @@ public class MenuTests
         Assert.Contains("\n    CoinText: \"200\"", refused);
         Assert.DoesNotContain("BuyButton (locked)", scene.Do("wait 1.3", "show"));
 
-        Assert.Contains("SkinsButton <ClassicSprite>", scene.Do("Menu ClickSkinsPanelArrow -1", "Classic ClickItemButton", "show"));
+        var locked = scene.Do("Gold ClickItemButton", "Menu ClickSkinsPanelArrow -1", "Classic ClickItemButton", "show");
+        Assert.Contains("Error: the ClickItemButton button Gold is locked", locked);
+        Assert.Contains("SkinsButton <ClassicSprite>", locked);
         scene.Do("Star ClickItemButton", "Menu ClickExitButton 1", "Menu ClickPlayButton", "wait 1.1");
         Assert.Contains("Spinner Player \"Player\" score", scene.Show());
         Assert.Contains("[StarMesh, ArialFont]", scene.Show());
@@ -141,16 +143,16 @@ public class MenuTests
         Assert.Contains("Text: \"Fonts\" [ComicFont]", bought);
         Assert.Contains("BuyButton (locked)", scene.Do("Menu ClickFontsPanelArrow 1", "Mono ClickBuyButton", "show"));
 
-        scene.Do("Menu ClickExitButton 5", "Menu ClickPlayButton", "wait 1.1");
+        Assert.Contains("ExitButton is locked", scene.Do("Menu ClickExitButton 5"));
+        scene.Do("wait 1.3", "Menu ClickExitButton 5", "Menu ClickPlayButton", "wait 1.1");
         Assert.Contains("[ClassicMesh, ComicFont]", scene.Show());
     }
 
     [Fact]
     public void FreeCoinPanelListsTheMakersGamesAndPaysTheirCoinsAndVideos()
     {
-        var url = Environment.GetEnvironmentVariable("MY_GAMES_URL");
-        Assert.False(string.IsNullOrEmpty(url), "MY_GAMES_URL must name the stand-in my-games server");
-        var scene = new Scene(url).Open();
+        using var server = new MyGamesServer();
+        var scene = new Scene(server.url).Open();
         scene.Do("Day1 ClickCollectButton");
 
         var panel = scene.Do("Menu ClickFreeCoinPanel", "show");
@@ -165,6 +167,8 @@ public class MenuTests
         Assert.Contains("\n    CoinText: \"125\"", paid);
         Assert.Contains("Earn 100", paid);
         Assert.DoesNotContain("+100", paid);
+        Assert.Contains("PriceButton is hidden", scene.Do("BlockPuzzle ClickPriceButton"));
+        Assert.Contains("\n    CoinText: \"125\"", scene.Show());
 
         for (var video = 0; video < 2; video++)
             Assert.Contains("Ad: rewarded video played", scene.Do("VideoAds ClickPriceButton"));
@@ -189,7 +193,8 @@ public class MenuTests
         var scene = new Scene().Open();
         Assert.Contains("InfoPanel", scene.Do("Menu ClickInfoButton", "show"));
         Assert.Contains("TutorialPanel", scene.Do("Menu ClickTutorialButton", "show"));
-        scene.Do("Menu ClickSkinsPanel", "Menu ClickFontsPanel", "Menu ClickFreeCoinPanel", "Menu ShowEarnCoinPanel 5");
+        scene.Do("Menu ClickSkinsPanel", "Menu ClickFontsPanel", "Menu ClickFreeCoinPanel");
+        MenuUIManager.instance.ShowEarnCoinPanel(5);
         MenuUIManager.instance.freeCoinPanel.SetActive(true);
 
         var panels = Enum.GetNames(typeof(MenuUIManager.ExitType));

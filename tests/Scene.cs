@@ -1,8 +1,15 @@
+using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
 using Lean.Localization;
 using UnityEngine;
 using Xunit;
+using Random = UnityEngine.Random;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -115,4 +122,53 @@ public sealed class Scene
     public string Do(params string[] commands) => string.Concat(commands.Select(Commands.Execute));
 
     public string Show() => Commands.Show();
+}
+
+/// <summary>
+/// The stand-in my-games server, python3 -m http.server over stubs/mygames on a free loopback port,
+/// for as long as the test holds it.
+/// </summary>
+public sealed class MyGamesServer : IDisposable
+{
+    private readonly Process process;
+
+    public readonly string url;
+
+    public MyGamesServer()
+    {
+        var folder = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(folder, "stubs", "mygames")))
+            folder = Path.GetDirectoryName(folder);
+
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint) listener.LocalEndpoint).Port;
+        listener.Stop();
+
+        process = Process.Start(new ProcessStartInfo("python3", $"-m http.server {port} --bind 127.0.0.1 --directory stubs/mygames")
+        {
+            WorkingDirectory = folder, RedirectStandardOutput = true, RedirectStandardError = true
+        });
+        url = $"http://127.0.0.1:{port}/mygames.json";
+
+        using var client = new HttpClient();
+        for (var i = 0; i < 100; i++)
+        {
+            try
+            {
+                client.GetByteArrayAsync(url).Wait();
+                return;
+            }
+            catch (AggregateException)
+            {
+                Thread.Sleep(100);
+            }
+        }
+    }
+
+    public void Dispose()
+    {
+        process.Kill();
+        process.WaitForExit();
+    }
 }

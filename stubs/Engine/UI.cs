@@ -1,6 +1,7 @@
 // Stand-in for Unity's UI (UnityEngine.UI) and event system (UnityEngine.EventSystems): the
-// components hold what the scripts set on them; there is no canvas renderer. The start turns typed
-// commands into the taps and drags that the event system would send.
+// components hold what the scripts set on them, and a button the call of the scene's On Click list;
+// there is no canvas renderer. The start turns typed commands into the taps and drags that the event
+// system would send.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -31,6 +32,22 @@ namespace UnityEngine.UI
         public bool interactable = true;
 
         public Image image;
+
+        public PersistentCall onClick;
+    }
+
+    /// <summary>
+    /// A call that the scene stores for an event: the component, the name of its method and the
+    /// argument as the inspector holds it.
+    /// </summary>
+    [System.Serializable]
+    public class PersistentCall
+    {
+        public Component target;
+
+        public string methodName;
+
+        public string argument;
     }
 
     public class InputField : Component
