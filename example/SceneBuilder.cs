@@ -121,7 +121,11 @@ public static class SceneBuilder
         Tap("NoButton", rateUsPanel.transform, "Later", menu, "ClickRateStarButton", "false");
         var exitPanels = new[] { connectionNotification, skinsPanel, freeCoinPanel, infoPanel, earnCoinPanel, fontsPanel, tutorialPanel };
         var exitButtons = exitPanels.Select((panel, i) => Tap("ExitButton", panel.transform, "X", menu, "ClickExitButton", i.ToString())).ToArray();
-        foreach (var (panel, arrows) in new[] { (skinsPanel, "ClickSkinsPanelArrow"), (fontsPanel, "ClickFontsPanelArrow"), (freeCoinPanel, "ClickFreeCoinPanelArrow") })
+        var pagedPanels = new[]
+        {
+            (skinsPanel, "ClickSkinsPanelArrow"), (fontsPanel, "ClickFontsPanelArrow"), (freeCoinPanel, "ClickFreeCoinPanelArrow")
+        };
+        foreach (var (panel, arrows) in pagedPanels)
         {
             Tap("LeftArrow", panel.transform, "<", menu, arrows, "-1");
             Tap("RightArrow", panel.transform, ">", menu, arrows, "1");

@@ -105,9 +105,10 @@ public class MenuTests
         Assert.Contains("\n    CoinText: \"200\"", refused);
         Assert.DoesNotContain("BuyButton (locked)", scene.Do("wait 1.3", "show"));
 
-        var locked = scene.Do("Gold ClickItemButton", "Menu ClickSkinsPanelArrow -1", "Classic ClickItemButton", "show");
+        var locked = scene.Do("Gold ClickItemButton", "show");
         Assert.Contains("Error: the ClickItemButton button Gold is locked", locked);
-        Assert.Contains("SkinsButton <ClassicSprite>", locked);
+        Assert.Contains("SkinsButton <StarSprite>", locked);
+        Assert.Contains("SkinsButton <ClassicSprite>", scene.Do("Menu ClickSkinsPanelArrow -1", "Classic ClickItemButton", "show"));
         scene.Do("Star ClickItemButton", "Menu ClickExitButton 1", "Menu ClickPlayButton", "wait 1.1");
         Assert.Contains("Spinner Player \"Player\" score", scene.Show());
         Assert.Contains("[StarMesh, ArialFont]", scene.Show());
