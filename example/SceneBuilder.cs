@@ -246,7 +246,6 @@ public static class SceneBuilder
     {
         var item = ItemTemplate<ItemInShop>(name);
         var buyButton = Tap("BuyButton", item.transform, null, item, "ClickBuyButton");
-        Bind(item.GetComponent<Button>(), item, "ClickItemButton");
 
         item.itemType = type;
         item.spinnerItemData = new SpinnerItemData();
@@ -259,7 +258,7 @@ public static class SceneBuilder
         item.numberText = Label("NumberText", item.transform, "");
         item.lockImage = Picture("Lock", item.transform);
         item.buyButton = buyButton;
-        item.backgroundButton = item.GetComponent<Button>();
+        item.backgroundButton = Bind(item.GetComponent<Button>(), item, "ClickItemButton");
         item.buyDefaultColor = Color.white;
         item.buyErrorColor = new Color(1, 0, 0);
         return item;
@@ -280,9 +279,8 @@ public static class SceneBuilder
         item.itemImage = Picture("Icon", item.transform);
         item.itemNameText = Label("NameText", item.transform, "");
         item.priceButton = Tap("PriceButton", item.transform, null, item, "ClickPriceButton");
-        Bind(item.GetComponent<Button>(), item, "ClickBackgroundButton");
         item.coinText = Label("CoinText", item.priceButton.transform, "");
-        item.backgroundButton = item.GetComponent<Button>();
+        item.backgroundButton = Bind(item.GetComponent<Button>(), item, "ClickBackgroundButton");
         return item;
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UI (UnityEngine.UI) and event system (UnityEngine.EventSystems): the
-// components hold what the scripts set on them, and a button the call of the scene's On Click list;
-// there is no canvas renderer. The start turns typed commands into the taps and drags that the event
+// components hold what the scripts set on them, and each button the call that the scene's On Click
+// list binds it to; there is no canvas renderer. The start turns typed commands into the taps and drags that the event
 // system would send.
 using UnityEngine.EventSystems;
 
