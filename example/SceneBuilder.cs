@@ -73,6 +73,7 @@ public static class SceneBuilder
         new GameObject("Main Camera", typeof(Camera)).AddComponent<SmoothFollow>().target = human.transform;
         var followCamera = new GameObject("Follow Camera", typeof(Camera)).AddComponent<FollowCamera>();
         followCamera.target = human.transform;
+        followCamera.transform.position = new Vector3(0, 10, 0);
         followCamera.followSpeed = 5;
     }
 

@@ -207,9 +207,9 @@ public class AiController : MonoBehaviour
                 followGO = null;
             }
 
-            // Any target means attack; no target means patrol. This also ends an avoid that the
-            // branches above switched to.
-            if (currentState != null && followGO != null)
+            // Any target means attack, unless the branches above switched to avoid; no target means
+            // patrol.
+            if (currentState != null && followGO != null && currentState != avoidingState)
             {
                 currentState.ToAttackState();
             }

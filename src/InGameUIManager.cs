@@ -366,8 +366,6 @@ public class InGameUIManager : MonoBehaviour
 		// and only when a rewarded video is ready.
 		int earnedVideoAdsCoin = Mathf.RoundToInt (earnedCoin * 0.3f);
 		if (earnedVideoAdsCoin >= 25) {
-			// If no video is ready, the button's active state is left unchanged, and the stored
-			// coin values keep those of an earlier call.
 			if (AdsManager.instance.CheckAdmobRewardedVideo ()) {
 				playerStatisticPanelVideoAdsButton.SetActive (true);
 
@@ -375,6 +373,8 @@ public class InGameUIManager : MonoBehaviour
 			
 				currentEarnedCoin = earnedCoin;
 				currentVideoAdsCoin = earnedVideoAdsCoin;
+			} else {
+				playerStatisticPanelVideoAdsButton.SetActive (false);
 			}
 		} else {
 			playerStatisticPanelVideoAdsButton.SetActive (false);

@@ -105,6 +105,8 @@ public class MenuUIManager : MonoBehaviour
 
     [HideInInspector] public bool isFreeCoinPanelInit;
 
+    private Coroutine getMyGamesJSONCoroutine;
+
     [HideInInspector] public List<SkinsPanelContentData> spawnedSpinnerItems = new List<SkinsPanelContentData>();
 
     [HideInInspector] public List<FontsPanelContentData> spawnedFontItems = new List<FontsPanelContentData>();
@@ -573,7 +575,7 @@ public class MenuUIManager : MonoBehaviour
             StartCoroutine(LoadingAnimation());
 
             if (GameManager.instance.internetConnection)
-                StartCoroutine(GameManager.instance.GetMyGamesJSON());
+                getMyGamesJSONCoroutine = StartCoroutine(GameManager.instance.GetMyGamesJSON());
 
             // Enum.Parse needs LeanLocalization.CurrentLanguage to match a Languages member name
             // exactly, and it throws on any other name. The enum order also indexes
@@ -656,8 +658,9 @@ public class MenuUIManager : MonoBehaviour
         if (tx.LoadImage(fileData)) //..this will auto-resize the texture dimensions.
             texture = tx;
 
-        result = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0),
-            PixelsPerUnit);
+        if (texture != null)
+            result = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0),
+                PixelsPerUnit);
 
         return result;
     }
@@ -789,9 +792,10 @@ public class MenuUIManager : MonoBehaviour
         }
         else if (!isFreeCoinPanelInit && GameManager.instance.internetConnection)
         {
-            StopCoroutine(GameManager.instance.GetMyGamesJSON());
+            if (getMyGamesJSONCoroutine != null)
+                StopCoroutine(getMyGamesJSONCoroutine);
 
-            StartCoroutine(GameManager.instance.GetMyGamesJSON());
+            getMyGamesJSONCoroutine = StartCoroutine(GameManager.instance.GetMyGamesJSON());
 
             internetConnectionNotification.SetActive(true);
         }

@@ -227,10 +227,11 @@ public class PlayerController : MonoBehaviour
     {
         StartCoroutine(PortalAnimation(playerRenderer));
         // The kick comes 0.2 s in, while the spinner is small. It is an impulse of 10 along the
-        // held joystick direction, or along a random horizontal direction when the stick is idle.
+        // held joystick direction for the human, or along a random horizontal direction for an AI
+        // or when the stick is idle.
         yield return new WaitForSeconds(0.2f);
         var inputVector = InGameUIManager.instance.moveJoystick.inputVector;
-        if (inputVector != Vector3.zero && InGameUIManager.instance.moveJoystick.isClicked == true)
+        if (playerType == PlayerType.Player && inputVector != Vector3.zero && InGameUIManager.instance.moveJoystick.isClicked == true)
         {
             inputVector = inputVector.normalized;
             rb.AddForce(inputVector * 10, ForceMode.Impulse);

@@ -161,6 +161,7 @@ public class MenuTests
         Assert.Contains("NameText: \"BlockPuzzle\"", panel);
         Assert.Contains("Icon <16x16 image>", panel);
         Assert.DoesNotContain("RoadRacer", panel);
+        Assert.NotNull(MenuUIManager.instance.LoadNewSprite(new byte[] { 1, 2, 3 }));
 
         Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.studio.blockpuzzle",
             scene.Do("BlockPuzzle ClickPriceButton"));

@@ -204,10 +204,16 @@ public class RoundTests
     [Fact]
     public void AiFleesAMuchBiggerRival()
     {
-        var scene = new Scene().Play().Clear();
+        var scene = new Scene().Play();
+        var food = FarmManager.instance.foods[0];
+        scene.Clear();
         Scene.SetScore(scene.Human, 200);
+        food.SetActive(true);
+        Scene.Place(food, 4.5f, 0);
         var ai = scene.Spawn(1, 10, 2.5f, 0);
 
+        ai.aiController.GetClosestObject();
+        Assert.Same(ai.aiController.avoidingState, ai.aiController.currentState);
         scene.Do("wait 0.4");
         Assert.Same(ai.aiController.avoidingState, ai.aiController.currentState);
         scene.Do("wait 0.6");
@@ -323,6 +329,10 @@ public class RoundTests
         var ui = InGameUIManager.instance;
         Assert.Equal(ui.scoreBoardRedColor, Engine.Find("ScoreBar1").GetComponent<Image>().color);
         Assert.Equal(ui.scoreBoardBlueColor, Engine.Find("ScoreBar2").GetComponent<Image>().color);
+        Scene.SetScore(scene.Human, 100);
+        Assert.Contains($"ScoreBar4\n        Text: \"{scene.Ai(3).name} : 30\"", scene.Do("wait 2", "show"));
+        var teamColor = scene.Ai(3).currentTeamModeColor == TeamColor.Blue ? ui.scoreBoardBlueColor : ui.scoreBoardRedColor;
+        Assert.Equal(teamColor, Engine.Find("ScoreBar4").GetComponent<Image>().color);
 
         var tag = new Scene().Play(GameManager.GameMode.Tag).Do("wait 2", "show");
         Assert.Contains("ScoreBar1\n        Text: \"BLUE - 2 Player\"", tag);
@@ -397,14 +407,16 @@ public class RoundTests
     public void CamerasFollowTheHumanSpinner()
     {
         var scene = new Scene().Play().Clear();
-        scene.Do("touch 300 300", "drag 400 300", "wait 3");
+        scene.Do("touch 300 300", "drag 400 400", "wait 3");
         var human = scene.Human.transform.position;
 
         var main = Engine.Find("Main Camera").transform.position;
         Assert.Equal(human.x, main.x, 2);
         Assert.Equal(human.z - 10, main.z, 2);
         Assert.True(main.y > 4.9f, main.ToString());
-        Assert.True(Math.Abs(Engine.Find("Follow Camera").transform.position.x - human.x) < 1.5f);
+        var follow = Engine.Find("Follow Camera").transform.position;
+        Assert.True(Math.Abs(follow.x - human.x) < 1.5f && Math.Abs(follow.z - human.z) < 1.5f, follow + " " + human);
+        Assert.Equal(10, follow.y);
     }
 
     [Fact]

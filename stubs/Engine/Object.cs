@@ -278,9 +278,9 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
+        public void StopCoroutine(Coroutine routine)
         {
-            Engine.coroutines.RemoveAll(coroutine => coroutine.routine == routine);
+            Engine.coroutines.Remove(routine);
         }
     }
 
