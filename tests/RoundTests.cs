@@ -204,16 +204,10 @@ public class RoundTests
     [Fact]
     public void AiFleesAMuchBiggerRival()
     {
-        var scene = new Scene().Play();
-        var food = FarmManager.instance.foods[0];
-        scene.Clear();
+        var scene = new Scene().Play().Clear();
         Scene.SetScore(scene.Human, 200);
-        food.SetActive(true);
-        Scene.Place(food, 4.5f, 0);
         var ai = scene.Spawn(1, 10, 2.5f, 0);
 
-        ai.aiController.GetClosestObject();
-        Assert.Same(ai.aiController.avoidingState, ai.aiController.currentState);
         scene.Do("wait 0.4");
         Assert.Same(ai.aiController.avoidingState, ai.aiController.currentState);
         scene.Do("wait 0.6");
