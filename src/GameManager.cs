@@ -292,10 +292,6 @@ public class GameManager : MonoBehaviour
             icons.Add(menu.LoadNewSprite(iconRequest.downloadHandler.data));
         }
 
-        // Another download may have filled the panel meanwhile.
-        if (menu.isFreeCoinPanelInit)
-            yield break;
-
         menu.spawnedMyGamesData = myGames;
 
         var freeCoinList = new List<FreeCoinItem>();
