@@ -75,41 +75,41 @@ public class AiController : MonoBehaviour
         // releases it.
         if (currentState != avoidingState)
         {
-            //string dizesini tanýmla
+            //string dizesini tanımla
             string[] mask = { "XpFood", "Player" };
 
-            //Biz mask'ý atýp direk 2sini de çekebilirz ayrýca ayýrýp iki ayrý liste ye de alabilirz
-            Collider[] xpFoodColliders2D = Physics.OverlapSphere(transform.position, 3f, GameManager.instance.xpFoodLayerMask);
-            Collider[] mPlayercolliders2D = Physics.OverlapSphere(transform.position, 3f, GameManager.instance.playerLayerMask);
+            //Biz mask'ı atıp direk 2sini de çekebilirz ayrıca ayırıp iki ayrı liste ye de alabilirz
+            Collider[] xpFoodColliders = Physics.OverlapSphere(transform.position, 3f, GameManager.instance.xpFoodLayerMask);
+            Collider[] mPlayerColliders = Physics.OverlapSphere(transform.position, 3f, GameManager.instance.playerLayerMask);
 
             List<GameObject> mXpFoods = new List<GameObject>();
-            for (int i = 0; i < xpFoodColliders2D.Length; ++i)
+            for (int i = 0; i < xpFoodColliders.Length; ++i)
             {
-                mXpFoods.Add(xpFoodColliders2D[i].gameObject);
+                mXpFoods.Add(xpFoodColliders[i].gameObject);
             }
 
-            //Daire içindeki oyunculardan oluþan yeni bir liste oluþtur
+            //Daire içindeki oyunculardan oluşan yeni bir liste oluştur
             List<PlayerController> mPlayerInOverlapCircle = new List<PlayerController>();
-            for (int i = 0; i < mPlayercolliders2D.Length; ++i)
+            for (int i = 0; i < mPlayerColliders.Length; ++i)
             {
-                //Eðer çarpan oyuncu kendisi ise hiç ilgilenme => Kendisi deðilse listene kaydet
-                if (mPlayercolliders2D[i].gameObject != gameObject)
+                //Eğer çarpan oyuncu kendisi ise hiç ilgilenme => Kendisi değilse listene kaydet
+                if (mPlayerColliders[i].gameObject != gameObject)
                 {
                     // In Teams and Tag modes, players of the same colour are skipped; FFA keeps
                     // everyone. The lookup assumes each collider belongs to a listed player.
                     switch (GameManager.instance.currentGameMode)
                     {
                         case GameManager.GameMode.FFA:
-                            PlayerController player1 = GameManager.instance.playerList.Where(player => player.gameObject == mPlayercolliders2D[i].gameObject).SingleOrDefault();
+                            PlayerController player1 = GameManager.instance.playerList.Where(player => player.gameObject == mPlayerColliders[i].gameObject).SingleOrDefault();
                             mPlayerInOverlapCircle.Add(player1);
                             break;
                         case GameManager.GameMode.Teams:
-                            PlayerController player2 = GameManager.instance.playerList.Where(player => player.gameObject == mPlayercolliders2D[i].gameObject).SingleOrDefault();
+                            PlayerController player2 = GameManager.instance.playerList.Where(player => player.gameObject == mPlayerColliders[i].gameObject).SingleOrDefault();
                             if (playerController.currentTeamModeColor != player2.currentTeamModeColor)
                                 mPlayerInOverlapCircle.Add(player2);
                             break;
                         case GameManager.GameMode.Tag:
-                            PlayerController player3 = GameManager.instance.playerList.Where(player => player.gameObject == mPlayercolliders2D[i].gameObject).SingleOrDefault();
+                            PlayerController player3 = GameManager.instance.playerList.Where(player => player.gameObject == mPlayerColliders[i].gameObject).SingleOrDefault();
                             if (playerController.currentTagModeColor != player3.currentTagModeColor)
                                 mPlayerInOverlapCircle.Add(player3);
                             break;
@@ -119,8 +119,8 @@ public class AiController : MonoBehaviour
                 }
             }
 
-            //Eðer listenin uzunluðu 1den büyükse Descending Order by uygula.( Yani bizim büyükten küçüðe sýralamýz gerekir.)
-            //Oyuncular büyükten küçüðe sýralanýr listeye tekrar eklenir
+            //Eğer listenin uzunluğu 1den büyükse Descending Order by uygula.( Yani bizim büyükten küçüğe sıralamız gerekir.)
+            //Oyuncular büyükten küçüğe sıralanır listeye tekrar eklenir
             if (mPlayerInOverlapCircle.Count > 1)
                 mPlayerInOverlapCircle = mPlayerInOverlapCircle.OrderByDescending(player => player.currentScore).ToList();
 
