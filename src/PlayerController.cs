@@ -92,10 +92,10 @@ public class PlayerController : MonoBehaviour
     {
         // The force is applied at the contact offset, and the saved angular velocity is put back
         // after, so a bump pushes the body without changing its spin.
-        var myIgnoredContactPoint = collision.contacts[0].point - transform.position;
+        var myContactOffset = collision.contacts[0].point - transform.position;
         Vector3 bounceDirection = (transform.position - collision.contacts[0].point).normalized * force;
         var myLastAngularVelocity = rb.angularVelocity;
-        rb.AddForceAtPosition(bounceDirection, myIgnoredContactPoint, ForceMode.Impulse);
+        rb.AddForceAtPosition(bounceDirection, myContactOffset, ForceMode.Impulse);
         rb.angularVelocity = myLastAngularVelocity;
     }
 
@@ -506,7 +506,7 @@ public class PlayerController : MonoBehaviour
             default:
                 break;
         }
-        var findedShieldOffTime = 0f;
+        var shieldOffTime = 0f;
         switch (playerType)
         {
             case PlayerType.Player:
@@ -515,14 +515,14 @@ public class PlayerController : MonoBehaviour
                 scoreTextMesh.gameObject.SetActive(true);
                 nickNameTextMesh.text = name;
                 // The spawn shield lasts 2.5 s for the human and 0.3 s for an AI.
-                findedShieldOffTime = 2.5f;
+                shieldOffTime = 2.5f;
                 break;
             case PlayerType.AI:
                 nickNameTextMesh.gameObject.SetActive(true);
                 scoreTextMesh.gameObject.SetActive(true);
                 nickNameTextMesh.text = name;
                 aiController.Initialize();
-                findedShieldOffTime = 0.3f;
+                shieldOffTime = 0.3f;
                 // An AI's score label shows 1 until this runs 1 s after spawn.
                 Invoke(nameof(CheckAIScoreText), 1);
                 break;
@@ -533,7 +533,7 @@ public class PlayerController : MonoBehaviour
         // opaque.
         SetMaterialTransparent();
         StartCoroutine(ShieldAnimation(currentColor));
-        Invoke(nameof(ShieldOff), findedShieldOffTime);
+        Invoke(nameof(ShieldOff), shieldOffTime);
         InvokeRepeating(nameof(Magnet), 0.05f, 0.05f);
     }
 
@@ -595,7 +595,7 @@ public class PlayerController : MonoBehaviour
             }
             else
             {
-                scoreTextMesh.text = 1.ToString();
+                scoreTextMesh.text = "1";
             }
         }
         else
