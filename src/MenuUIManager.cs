@@ -421,7 +421,7 @@ public class MenuUIManager : MonoBehaviour
         if (string.IsNullOrEmpty(PlayerPrefs.GetString("LastPlayedTime")))
             PlayerPrefs.SetString("LastPlayedTime", Convert.ToString(DateTime.MinValue));
 
-        var currentDayvalue = PlayerPrefs.GetInt("CurrentDayValue");
+        var currentDayValue = PlayerPrefs.GetInt("CurrentDayValue");
 
         var lastPlayedTime = PlayerPrefs.GetString("LastPlayedTime");
 
@@ -433,8 +433,8 @@ public class MenuUIManager : MonoBehaviour
 
         // Clamp the stored day to the number of bonus items, so a saved day past the end keeps
         // highlighting the last item instead of none.
-        if (currentDayvalue > spawnedDailyBonusItems.Count)
-            currentDayvalue = spawnedDailyBonusItems.Count;
+        if (currentDayValue > spawnedDailyBonusItems.Count)
+            currentDayValue = spawnedDailyBonusItems.Count;
 
         // TimeSpan.Days counts whole 24-hour periods, not calendar days. Under 24 hours hides the
         // panel, 24 to 48 hours offers the current day, and anything longer, or a negative span
@@ -449,7 +449,7 @@ public class MenuUIManager : MonoBehaviour
 
             for (var i = 0; i < spawnedDailyBonusItems.Count; i++)
             {
-                if (currentDayvalue == i + 1)
+                if (currentDayValue == i + 1)
                     spawnedDailyBonusItems[i].active = true;
                 else
                     spawnedDailyBonusItems[i].active = false;
@@ -463,11 +463,11 @@ public class MenuUIManager : MonoBehaviour
 
             PlayerPrefs.SetInt("CurrentDayValue", 1);
 
-            currentDayvalue = 1;
+            currentDayValue = 1;
 
             for (var i = 0; i < spawnedDailyBonusItems.Count; i++)
             {
-                if (currentDayvalue == i + 1)
+                if (currentDayValue == i + 1)
                     spawnedDailyBonusItems[i].active = true;
                 else
                     spawnedDailyBonusItems[i].active = false;
@@ -646,21 +646,15 @@ public class MenuUIManager : MonoBehaviour
     /// LoadImage resizes the 2x2 placeholder to the decoded image's size. The pivot (0, 0) is the
     /// bottom-left corner.
     /// </summary>
-    public Sprite LoadNewSprite(byte[] fileData, float PixelsPerUnit = 100.0f)
+    public Sprite LoadNewSprite(byte[] fileData, float pixelsPerUnit = 100.0f)
     {
         // Load a PNG or JPG image from bytes to a Texture2D, assign this texture to a new sprite and return its reference
         var tx = new Texture2D(2, 2);
 
         var result = new Sprite();
 
-        Texture2D texture = null;
-
         if (tx.LoadImage(fileData)) //..this will auto-resize the texture dimensions.
-            texture = tx;
-
-        if (texture != null)
-            result = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0),
-                PixelsPerUnit);
+            result = Sprite.Create(tx, new Rect(0, 0, tx.width, tx.height), Vector2.zero, pixelsPerUnit);
 
         return result;
     }
@@ -726,10 +720,9 @@ public class MenuUIManager : MonoBehaviour
 
         index = index - 1;
 
-        // Wrap from the first game mode to the third. The literal 2 here and the 3 in the right
-        // arrow assume exactly three GameMode values, numbered from 0.
+        // Wrap from the first game mode to the last, Tag.
         if (index < 0)
-            index = 2;
+            index = (int) GameManager.GameMode.Tag;
 
         GameManager.instance.currentGameMode = (GameManager.GameMode) index;
 
@@ -742,10 +735,9 @@ public class MenuUIManager : MonoBehaviour
 
         index = index + 1;
 
-        // Wrap past the third game mode back to 0. This mirrors the left arrow's fixed count of
-        // three.
-        if (index >= 3)
-            index = 0;
+        // Wrap at GameMode.Last, which is no mode of its own, back to the first game mode.
+        if (index >= (int) GameManager.GameMode.Last)
+            index = (int) GameManager.GameMode.FFA;
 
         GameManager.instance.currentGameMode = (GameManager.GameMode) index;
 
