@@ -254,10 +254,9 @@ public class InGameUIManager : MonoBehaviour
 			break;
 			
 		case GameManager.GameMode.Tag:
-			Dictionary<PlayerController.TagModeColor, int> tempTagModeDict = new Dictionary<PlayerController.TagModeColor, int> ();
 			// Every TagModeColor starts at zero so that colors with no players still get a bar and
 			// a "0" count.
-			tempTagModeDict = System.Enum.GetValues (typeof(PlayerController.TagModeColor)).Cast<PlayerController.TagModeColor> ().ToDictionary (t => t, t => 0);
+			Dictionary<PlayerController.TagModeColor, int> tempTagModeDict = System.Enum.GetValues (typeof(PlayerController.TagModeColor)).Cast<PlayerController.TagModeColor> ().ToDictionary (t => t, t => 0);
 			
 			for (int i = 0; i < GameManager.instance.playerList.Count; i++) {
 				tempTagModeDict [GameManager.instance.playerList [i].currentTagModeColor] += 1;
