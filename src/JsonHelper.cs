@@ -8,9 +8,9 @@ public static class JsonHelper
 	/// Expects an object whose array is under the "items" key. JsonUtility can't parse a bare
 	/// top-level array.
 	/// </summary>
-	public static T[] FromJson<T>(string jsonArray)
+	public static T[] FromJson<T>(string json)
 	{
-		return FromJsonWrapped<T>(jsonArray);
+		return FromJsonWrapped<T>(json);
 	}
 	
 	public static T[] FromJsonWrapped<T>(string jsonObject)
